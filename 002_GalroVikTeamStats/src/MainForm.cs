@@ -168,6 +168,10 @@ namespace GalroVik.TeamStats
 			mComboBoxSeason.SelectedIndexChanged +=
 				new EventHandler(ComboBoxSeason_SelectedIndexChanged);
 
+			// The tab control's foot overlaps the combos; they are drawn above it.
+			mComboBoxLeague.BringToFront();
+			mComboBoxSeason.BringToFront();
+
 			#endregion
 
 			#region Other stuff
@@ -711,7 +715,7 @@ namespace GalroVik.TeamStats
 			switch (result) {
 				// A download may have created files for new leagues or seasons. The folder is
 				// rescanned while the current selection is kept.
-				case LiveUpdateDownloadForm.FormResult.NewLeague:
+				case LiveUpdateDownloadForm.FormResult.Ok:
 					InitLeagues((string) mComboBoxLeague.SelectedItem,
 							(string) mComboBoxSeason.SelectedItem);
 					break;

@@ -1,6 +1,3 @@
-using GalroVik.TeamStats.DataModel;
-using GalroVik.TeamStats.StandardCode;
-
 namespace GalroVik.TeamStats.LiveUpdate
 {
     /// <summary>

@@ -1,8 +1,5 @@
 using System.Windows.Forms;
-using GalroVik.TeamStats.DataModel;
-using GalroVik.TeamStats.DataReader;
 using GalroVik.TeamStats.LiveUpdate;
-using GalroVik.TeamStats.StandardCode;
 
 namespace GalroVik.TeamStats.UI
 {

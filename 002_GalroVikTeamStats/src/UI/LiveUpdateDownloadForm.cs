@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using GalroVik.TeamStats.Util;
 using GalroVik.TeamStats.Core;
 using GalroVik.TeamStats.LiveUpdate;
+using LeagueDownloader = GalroVik.TeamStats.LiveUpdate.LeagueDownloader;
 
 namespace GalroVik.TeamStats.UI
 {

@@ -46,7 +46,7 @@ namespace GalroVik.TeamStats.UI
 			textLog.Bounds = new Rectangle(8,24,224,186);
 			textLog.Font = new Font("Tahoma", 8, FontStyle.Regular);
 			textLog.Multiline = true;
-			textLog.Text = AppState.GetInstance().LiveUpdateLog;
+			textLog.Text = AppState.Instance.LiveUpdateLog;
 			textLog.ScrollBars = ScrollBars.Both;
 
 			TabPage tabLog = new TabPage();
@@ -83,7 +83,7 @@ namespace GalroVik.TeamStats.UI
 		{
 			base.OnClosing (e);
 
-			AppState state = AppState.GetInstance();
+			AppState state = AppState.Instance;
 
 			if (mIsLeagueListDownloaded)
 			{
@@ -100,9 +100,9 @@ namespace GalroVik.TeamStats.UI
 		{
 
 			mIsLeagueListDownloaded = false;
-			AppState state = AppState.GetInstance();
+			AppState state = AppState.Instance;
 
-			if (state.AvailableLeagueList != null || Utils.IsConnectionAvailable())
+			if (state.AvailableLeagueList != null || new LiveUpdate.ConnectionTester().IsConnectionAvailable())
 			{
 				if (state.AvailableLeagueList == null)
 				{
@@ -127,7 +127,7 @@ namespace GalroVik.TeamStats.UI
 
 		private void AddLeague(object sender, EventArgs e)
 		{
-			AppState state = AppState.GetInstance();
+			AppState state = AppState.Instance;
 			DownloadableLeague league = (DownloadableLeague)state.AvailableLeagueList[mLeagueListIndex];
 
 			mCheckBoxLeague[mLeagueListIndex] = new CheckBox();

@@ -8,6 +8,7 @@ using GalroVik.TeamStats.Controls;
 using GalroVik.TeamStats.Core;
 using GalroVik.TeamStats.LiveUpdate;
 using GalroVik.TeamStats.Util;
+using DownloadableLeague = GalroVik.TeamStats.LiveUpdate.DownloadableLeague;
 
 namespace GalroVik.TeamStats.UI {
 	/// <summary>

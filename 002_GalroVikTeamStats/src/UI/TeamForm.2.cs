@@ -1,6 +1,4 @@
-using GalroVik.TeamStats.DataModel;
 using GalroVik.TeamStats.LiveUpdate;
-using GalroVik.TeamStats.StandardCode;
 using System.Windows.Forms;
 
 namespace GalroVik.TeamStats.UI

@@ -42,11 +42,11 @@ namespace GalroVik.TeamStats.Util
 		{
 			LogLine(Language.GetString("liveupdate", "started") + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + "\r\n");
 
-			bool connectionAvailable = Utils.IsConnectionAvailable();
+			bool connectionAvailable = new LiveUpdate.ConnectionTester().IsConnectionAvailable();
 			if (connectionAvailable)
 			{
 				bool errors = false;
-				foreach (int id in AppState.GetInstance().DownloadLeagueList)
+				foreach (int id in AppState.Instance.DownloadLeagueList)
 				{
 					string url = LeagueDownloader.cLeagueBaseUrl + id;
 					try
@@ -142,7 +142,7 @@ namespace GalroVik.TeamStats.Util
 		{
 			Version netCfVersion = Environment.Version;
 			Version operatingSystemVersion = Environment.OSVersion.Version;
-			return string.Format("{0} ({1}; {2}; {3}.{4}.{5}.{6}; {7}.{8}.{9}.{10})", MainForm.cUserAgentVersion, MainForm.cUserAgentShortVersion, Utils.GetDeviceID(), operatingSystemVersion.Major, operatingSystemVersion.Minor, operatingSystemVersion.Revision, operatingSystemVersion.Build, netCfVersion.Major, netCfVersion.Minor, netCfVersion.Revision, netCfVersion.Build);
+			return string.Format("{0} ({1}; {2}; {3}.{4}.{5}.{6}; {7}.{8}.{9}.{10})", MainForm.cVersion, MainForm.cLiveUpdateVersion, Utils.GetDeviceID(), operatingSystemVersion.Major, operatingSystemVersion.Minor, operatingSystemVersion.Revision, operatingSystemVersion.Build, netCfVersion.Major, netCfVersion.Minor, netCfVersion.Revision, netCfVersion.Build);
 		}
 
 		private void LogMsg(string s)

@@ -33,7 +33,7 @@ namespace GalroVik.TeamStats.Util
 		{
 			get {
 				// Directory of the running assembly, used as home for data and language files.
-				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			}
 		}
 

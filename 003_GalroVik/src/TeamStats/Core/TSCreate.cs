@@ -670,8 +670,8 @@ namespace GalroVik.TeamStats.Core
 				season += ((year + 1) % 100).ToString("00");
 
 			string filename = leaguename + season + ".ts";
-			// CodeBase is a URI-form path, so the directory returned keeps that form.
-			string directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			// Location is the plain file path, which file calls can open.
+			string directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			return Path.Combine(directory, filename);
 		}
 
