@@ -30,9 +30,10 @@ namespace GalroVik.TeamStats.Setup {
 
          if (appPath != null && appPath.Length > 0) {
             try {
-               // Both paths are quoted so spaces in Program Files paths stay one argument each.
+               // The program path is passed as it is, spaces included; the ini path is quoted so it
+               // stays one argument.
                Process.Start(
-                  "\"" + appPath + "\"",
+                  appPath,
                   cmd == null ? "" : "\"" + cmd + "\""
                   );
             } catch (Exception) {
