@@ -155,14 +155,21 @@ namespace GalroVik.TeamStats.LiveUpdate
 				}
 
 				string outfile = Path.Combine(Utils.AppDirectory, filename);
-				// Overwrites any existing file of the same name.
-				writer = new BinaryWriter(new FileStream(outfile, FileMode.Create, FileAccess.Write, FileShare.None));
+				// Written to a part file that then takes the place of any existing file of the same
+				// name, so a page repainting meanwhile never reads a half-written league.
+				writer = new BinaryWriter(new FileStream(outfile + ".part", FileMode.Create, FileAccess.Write, FileShare.None));
 
 				byte[] buffer = new byte[256];
 				int bytesRead = reader.Read(buffer, 0, 256);
 				while (bytesRead > 0) {
 					writer.Write(buffer, 0, bytesRead);
 					bytesRead = reader.Read(buffer, 0, 256);
+				}
+				writer.Close();
+				if (File.Exists(outfile)) {
+					File.Replace(outfile + ".part", outfile, null);
+				} else {
+					File.Move(outfile + ".part", outfile);
 				}
 			}
 			finally {

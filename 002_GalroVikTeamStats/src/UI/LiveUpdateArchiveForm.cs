@@ -28,6 +28,7 @@ namespace GalroVik.TeamStats.UI {
 		private TreeView mTreeView;
 
 		private IList mSelectedLeagueList = new ArrayList();
+		private TreeNode[] mArchiveNodes;
 		private int mCheckedCount = 0;
 	
 		#endregion
@@ -113,8 +114,7 @@ namespace GalroVik.TeamStats.UI {
 		}
 
 		/// <summary>
-		/// Runs on the worker thread. Only the no-connection path marshals through Invoke; the
-		/// success path touches the controls directly.
+		/// Runs on the worker thread; both paths reach the controls through Invoke.
 		/// </summary>
 		private void LoadLeagueList() {
 			LeagueListManager listManager = new LeagueListManager();
@@ -123,15 +123,25 @@ namespace GalroVik.TeamStats.UI {
 			if (listManager.IsLocalArchiveListAvailable() || connectionTester.IsConnectionAvailable()) {		
 				ArrayList leagueList = (ArrayList)listManager.GetArchiveList();
 
-				TreeNode[] tn = (TreeNode[])leagueList.ToArray(new TreeNode().GetType());
+				mArchiveNodes = (TreeNode[])leagueList.ToArray(new TreeNode().GetType());
 
-				mTreeView.Nodes.AddRange(tn);
-
-				mTextBoxInfo.Visible = false;
-				mTreeView.Visible = true;
+				this.Invoke(new EventHandler(ShowTree));
 			} else {
 				mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
 			}
+		}
+
+		/// <summary>
+		/// Runs on the UI thread: a control first shown from the worker thread gets its window there
+		/// and is never painted. The refresh paints a tree shown before the form itself is, as
+		/// happens when the list is read from the local file.
+		/// </summary>
+		private void ShowTree(object sender, EventArgs e) {
+			mTreeView.Nodes.AddRange(mArchiveNodes);
+
+			mTextBoxInfo.Visible = false;
+			mTreeView.Visible = true;
+			mTreeView.Refresh();
 		}
 
 		private void TreeView_AfterCheck(object sender, TreeViewEventArgs e) {

@@ -149,16 +149,26 @@ namespace GalroVik.TeamStats.UI {
 
 		/// <summary>
 		/// Checkboxes are created one at a time through Invoke on the UI thread. mLeagueListIndex
-		/// passes the index, so AddLeague must read it during the same synchronous call.
+		/// passes the index, so AddLeague must read it during the same synchronous call. The form
+		/// does the invoking: the hidden panel has no window yet, so its own Invoke would run on
+		/// this thread.
 		/// </summary>
 		private void PopulateScrollPanel() {
 			mCheckBoxLeague = new CheckBox[mLeagueList.Count];
 			for (mLeagueListIndex = 0; mLeagueListIndex < mLeagueList.Count; mLeagueListIndex++) {
-				mScrollPanelLeagues.Invoke(new EventHandler(AddLeague));
+				this.Invoke(new EventHandler(AddLeague));
 			}
 
+			this.Invoke(new EventHandler(ShowScrollPanel));
+		}
+
+		/// <summary>
+		/// Runs on the UI thread: a control first shown from the worker thread gets its window there
+		/// and is never painted.
+		/// </summary>
+		private void ShowScrollPanel(object sender, EventArgs e) {
 			mTextBoxInfo.Visible = false;
-			mScrollPanelLeagues.Visible = true;			
+			mScrollPanelLeagues.Visible = true;
 		}
 
 		private void AddLeague(object sender, EventArgs e) {
