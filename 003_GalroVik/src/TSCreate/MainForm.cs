@@ -234,8 +234,8 @@ namespace GalroVik.TSCreate
             // 
             this.comboBoxTableSort.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxTableSort.Items.AddRange(new object[] {
-            "Goal difference, wins",
             "Goal difference, goals for",
+            "Goal difference, wins",
             "Wins, goal difference",
             "Wins, goals for",
             "Goals for, goal differnce",
