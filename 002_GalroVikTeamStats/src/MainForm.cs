@@ -30,10 +30,6 @@ namespace GalroVik.TeamStats
 			language.Load();
 			
 			InitializeComponent();
-			mTabPageTable.BuildGui();
-			// Reselects the league and season saved from the last run. Either one falls back to
-			// the first entry if it no longer exists.
-			InitLeagues(mAppState.CurrentLeagueName, mAppState.CurrentSeason);
 		}
 		#endregion
 		#region * Main Code *
@@ -195,9 +191,17 @@ namespace GalroVik.TeamStats
 			#endregion
 		}
 
+		/// <summary>
+		/// The table page is built here, once the tab control has given it its size.
+		/// </summary>
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
+
+			mTabPageTable.BuildGui();
+			// Reselects the league and season saved from the last run. Either one falls back to
+			// the first entry if it no longer exists.
+			InitLeagues(mAppState.CurrentLeagueName, mAppState.CurrentSeason);
 
 			// Initialize toolbar image list for Live Update
 			mToolBar.ImageList = new ImageList();

@@ -77,6 +77,7 @@ namespace GalroVik.TeamStats.UI
 			mLabelRound.Parent = this;
 			mLabelRound.Bounds = new Rectangle(90, 1, 60, 16);
 			mLabelRound.Font = new Font("Tahoma", 9, FontStyle.Underline);
+			mLabelRound.MouseUp += new MouseEventHandler(LabelRound_MouseUp);
 
 			Font buttonFont = new Font("Bookdings", 12, FontStyle.Regular);
 			bool bookdingsFound = (buttonFont.Name=="Bookdings");
@@ -242,6 +243,15 @@ namespace GalroVik.TeamStats.UI
 					GoToRound(selectRoundForm.SelectedRound);
 				}
 			}
+		}
+
+		/// <summary>
+		/// A tap on the round label is handed to the form, as on the device, where a label takes
+		/// no taps.
+		/// </summary>
+		private void LabelRound_MouseUp(object sender, MouseEventArgs e)
+		{
+			OnMouseUp(new MouseEventArgs(e.Button, e.Clicks, e.X + mLabelRound.Left, e.Y + mLabelRound.Top, e.Delta));
 		}
 
 		private void FillTeamComboBoxes(League league)

@@ -463,6 +463,8 @@ namespace GalroVik.TeamStats.UI
 					this.mTextBoxLeagueName.Focus ();
 					return false;
 				}
+				// The pages repaint as the dialog closes, before the main form rescans the files.
+				this.mAppState.CurrentFilename = filename;
 			}
 			// save new values
 			league.Name = this.mTextBoxLeagueName.Text.Trim ();

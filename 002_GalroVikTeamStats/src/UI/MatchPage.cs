@@ -204,6 +204,15 @@ namespace GalroVik.TeamStats.UI
 			}
 		}
 
+		/// <summary>
+		/// A tap on the round label is handed to the page, as on the device, where a label takes
+		/// no taps.
+		/// </summary>
+		private void LabelRound_MouseUp(object sender, MouseEventArgs e)
+		{
+			OnMouseUp(new MouseEventArgs(e.Button, e.Clicks, e.X + mLabelRound.Left, e.Y + mLabelRound.Top, e.Delta));
+		}
+
 		public override void BuildGui()
 		{
 			if (!mIsGuiBuilt)
@@ -219,6 +228,7 @@ namespace GalroVik.TeamStats.UI
 				mLabelRound.Parent = this;
 				mLabelRound.Bounds = new Rectangle(90,1,60,16);
 				mLabelRound.Font = new Font("Tahoma",9,FontStyle.Underline);
+				mLabelRound.MouseUp += new MouseEventHandler(LabelRound_MouseUp);
 				
 				Font font = new Font("Bookdings",12,FontStyle.Regular);
 				// If Bookdings is missing, the font name differs, and plain arrow characters are
