@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -11,9 +12,12 @@ namespace GalroVik.TeamStats.Tests
 	/// </summary>
 	static class Ui
 	{
+		private static string sMissed;
+
 		public static void Run(ThreadStart body)
 		{
 			Exception failure = null;
+			sMissed = null;
 			Thread thread = new Thread(delegate()
 			{
 				try { body(); }
@@ -24,6 +28,8 @@ namespace GalroVik.TeamStats.Tests
 			thread.Join();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
+			if (sMissed != null)
+				throw new Exception(sMissed);
 		}
 
 		public static T Field<T>(object owner, string name)
@@ -59,24 +65,34 @@ namespace GalroVik.TeamStats.Tests
 		}
 
 		/// <summary>
-		/// Acts on the next dialog of type T once it is shown: a modal dialog runs its own message
-		/// loop, in which this timer ticks. The main form is no dialog.
+		/// Acts on the next dialog of type T that opens: a modal dialog runs its own message loop,
+		/// in which this timer ticks. A dialog that does not come within 20 seconds fails the
+		/// test, and any dialog then open is closed so that the test ends.
 		/// </summary>
 		public static void WhenShown<T>(Action<T> act) where T : Form
 		{
+			ArrayList open = new ArrayList(Application.OpenForms);
+			DateTime end = DateTime.Now.AddSeconds(20);
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
-				foreach (Form form in Application.OpenForms)
+				foreach (Form form in new ArrayList(Application.OpenForms))
 				{
-					if (form is T && form.Visible && !(form is MainForm))
+					if (form is T && form.Visible && !open.Contains(form))
 					{
 						timer.Stop();
-						timer.Dispose();
 						act((T)form);
 						return;
 					}
+				}
+				if (DateTime.Now > end)
+				{
+					timer.Stop();
+					sMissed = typeof(T).Name + " did not open";
+					foreach (Form form in new ArrayList(Application.OpenForms))
+						if (form.Modal)
+							form.DialogResult = DialogResult.Cancel;
 				}
 			};
 			timer.Start();
