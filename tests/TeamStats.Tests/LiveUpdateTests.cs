@@ -1,0 +1,265 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using GalroVik.TeamStats.Core;
+using GalroVik.TeamStats.LiveUpdate;
+using GalroVik.TeamStats.UI;
+using Xunit;
+
+namespace GalroVik.TeamStats.Tests
+{
+	/// <summary>
+	/// Starts the league data server stand-in from stubs/ on a free port, and points the
+	/// program at it with http_proxy, as the README does.
+	/// </summary>
+	public class LeagueServerFixture : IDisposable
+	{
+		private Process mServer;
+
+		public LeagueServerFixture()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+
+			string exe = Path.GetFullPath(Path.Combine(Run.TestDirectory, "../../../../stubs/LeagueServer/bin/Debug/LeagueServer.exe"));
+			ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + port);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			mServer = Process.Start(info);
+			while (!mServer.StandardOutput.ReadLine().StartsWith("League server on port"))
+			{
+			}
+			// The request lines it prints go on being read, so its output never fills up.
+			Thread reader = new Thread(delegate() { mServer.StandardOutput.ReadToEnd(); });
+			reader.IsBackground = true;
+			reader.Start();
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+		}
+
+		public void Dispose()
+		{
+			mServer.Kill();
+		}
+	}
+
+	public class LiveUpdateTests : IClassFixture<LeagueServerFixture>
+	{
+		static MainForm Start()
+		{
+			MainForm form = new MainForm();
+			form.Show();
+			Application.DoEvents();
+			return form;
+		}
+
+		static void Settings(params int[] downloadList)
+		{
+			AppState.Instance.Load();
+			foreach (int id in downloadList)
+				AppState.Instance.DownloadLeagueList.Add(id);
+			AppState.Instance.Save();
+		}
+
+		/// <summary>
+		/// Ticks the check boxes of the select form once its list is there, then closes it.
+		/// </summary>
+		static void TickAndClose(LiveUpdateSelectForm dialog, params int[] boxes)
+		{
+			Ui.WaitFor(delegate { return Ui.Field<Panel>(dialog, "mScrollPanelLeagues").Visible; });
+			CheckBox[] checkBoxes = Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague");
+			foreach (int box in boxes)
+				checkBoxes[box].Checked = true;
+			dialog.DialogResult = DialogResult.OK;
+		}
+
+		static object[] ComboLeagues(MainForm form)
+		{
+			return Ui.Items(Ui.Field<ComboBox>(form, "mComboBoxLeague").Items);
+		}
+
+		[Fact]
+		public void SelectLeaguesShowsTheCurrentLeaguesAndKeepsTheTickedOnes()
+		{
+			Tests.Leagues.Clean();
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				Ui.WhenShown<LiveUpdateSelectForm>(delegate(LiveUpdateSelectForm dialog)
+				{
+					Ui.WaitFor(delegate { return Ui.Field<Panel>(dialog, "mScrollPanelLeagues").Visible; });
+					CheckBox[] boxes = Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague");
+					Assert.Equal("England - Premier 2004-05", boxes[0].Text);
+					Assert.Equal("Spain - Liga 2005", boxes[1].Text);
+					Assert.Equal("Italy - Serie A 2005", boxes[2].Text);
+					// The list's windows belong to the UI thread, which paints them.
+					Assert.False(Ui.Field<Panel>(dialog, "mScrollPanelLeagues").InvokeRequired);
+					Assert.False(boxes[2].InvokeRequired);
+					TickAndClose(dialog, 0, 2);
+				});
+				Ui.Click(form, "mMenuItemSelectLeagues");
+				Assert.True(new LeagueListManager().IsLocalActiveListAvailable());
+				form.Close();
+			});
+			AppState.Instance.Load();
+			Assert.Equal(new object[] { 1, 4 }, Ui.Items(AppState.Instance.DownloadLeagueList));
+		}
+
+		[Fact]
+		public void DownloadSelectedFetchesTheSelectedLeaguesAndOffersTheNewOnes()
+		{
+			Tests.Leagues.Clean();
+			Settings(1, 3);
+			// The last sync saw the English and Spanish leagues only.
+			File.WriteAllText(Path.Combine(Tests.Leagues.AppDir, "lastsyncactiveleagues.xml"),
+				"<leagues><league id=\"1\"><name>Premier 2004-05</name><country>England</country></league>" +
+				"<league id=\"3\"><name>Liga 2005</name><country>Spain</country></league></leagues>");
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				Ui.WhenShown<LiveUpdateSelectForm>(delegate(LiveUpdateSelectForm dialog)
+				{
+					Assert.Single(Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague"));
+					TickAndClose(dialog, 0);
+				});
+				ToolBar toolBar = Ui.Field<ToolBar>(form, "mToolBar");
+				Ui.Call(form, "ToolBar_ButtonClick", toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[0]));
+				Assert.Equal(new object[] { "Liga", "Premier", "Serie A" }, Sorted(ComboLeagues(form)));
+				form.Close();
+			});
+			Assert.Equal(new object[] { 1, 3, 4 }, Ui.Items(AppState.Instance.DownloadLeagueList));
+		}
+
+		static object[] Sorted(object[] items)
+		{
+			Array.Sort(items);
+			return items;
+		}
+
+		[Fact]
+		public void DownloadThisLeagueFetchesTheCurrentLeagueAgainOrFindsItIsNotHeld()
+		{
+			Tests.Leagues.Clean();
+			Tests.Leagues.Make("Premier", 2004, true,
+				new string[] { "Arsenal", "Chelsea", "Fulham", "Villa", "Everton", "Liverpool" }, "1;2004-08-14;1;2;0;5");
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				Ui.Click(form, "mMenuItemDownloadThisLeague");
+				TablePage page = Ui.Field<TablePage>(form, "mTabPageTable");
+				Ui.Paint(page);
+				TableTeam top = (TableTeam)Ui.Field<Table>(page, "mTable").TeamList[0];
+				Assert.Equal("Arsenal", top.Name);
+				Assert.Equal(9, top.Points);
+				form.Close();
+
+				League notHeld = Tests.Leagues.Make("Local", 2026, false, new string[] { "A", "B" });
+				LiveUpdateDownloadForm download = new LiveUpdateDownloadForm(notHeld);
+				download.ShowDialog();
+				Assert.Equal(LiveUpdateDownloadForm.FormResult.LeagueNotFound, download.Result);
+			});
+		}
+
+		[Fact]
+		public void ArchiveShowsTheServersTreeAndDownloadsTheTickedLeagues()
+		{
+			Tests.Leagues.Clean();
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				Ui.WhenShown<LiveUpdateArchiveForm>(delegate(LiveUpdateArchiveForm dialog)
+				{
+					TreeView tree = Ui.Field<TreeView>(dialog, "mTreeView");
+					Ui.WaitFor(delegate { return tree.Visible; });
+					Assert.False(tree.InvokeRequired);
+					Assert.Equal(3, tree.Nodes.Count);
+					TreeNode england = tree.Nodes[0];
+					Assert.Equal("England", england.Text);
+					Assert.Equal("Premier 2003-04", england.Nodes[1].Text);
+
+					// A tap on a group ticks its leagues and the count follows.
+					england.Checked = true;
+					Ui.Call(dialog, "TreeView_AfterCheck", tree, new TreeViewEventArgs(england, TreeViewAction.ByMouse));
+					Assert.True(england.Nodes[1].Checked);
+					Assert.Equal("2 league(s) selected", Ui.Field<Label>(dialog, "mLabelLeagueCount").Text);
+
+					foreach (Control control in dialog.Controls)
+						if (control is Button && control.Text == "Download")
+							((Button)control).PerformClick();
+				});
+				Ui.Click(form, "mMenuItemDownloadArchive");
+				Assert.Equal(new object[] { "Premier" }, ComboLeagues(form));
+				Assert.Equal(new object[] { "2004-05", "2003-04" }, Ui.Items(Ui.Field<ComboBox>(form, "mComboBoxSeason").Items));
+				form.Close();
+			});
+		}
+
+		[Fact]
+		public void LogShowsTheLastRunWithALinePerLeague()
+		{
+			Tests.Leagues.Clean();
+			Settings(3, 4);
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				Ui.Click(form, "mMenuItemDownloadSelected");
+				string log = null;
+				Ui.WhenShown<LiveUpdateLogForm>(delegate(LiveUpdateLogForm dialog)
+				{
+					foreach (Control control in dialog.Controls)
+						if (control is TextBox)
+							log = control.Text;
+					dialog.DialogResult = DialogResult.OK;
+				});
+				Ui.Click(form, "mMenuItemLog");
+				Assert.Contains("Liga05.ts...OK\r\nSerie A05.ts...OK\r\n", log);
+				Assert.Contains("Live Update finished", log);
+				form.Close();
+			});
+		}
+
+		[Fact]
+		public void WithoutTheServerDownloadsReportNoConnectionAndTheListsSaySo()
+		{
+			Tests.Leagues.Clean();
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int deadPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + deadPort);
+			try
+			{
+				Ui.Run(delegate
+				{
+					LiveUpdateDownloadForm download = new LiveUpdateDownloadForm(new object[] { 1 }, true);
+					download.ShowDialog();
+					Assert.Equal(LiveUpdateDownloadForm.FormResult.NoConnection, download.Result);
+
+					LiveUpdateSelectForm select = new LiveUpdateSelectForm();
+					select.Show();
+					TextBox info = Ui.Field<TextBox>(select, "mTextBoxInfo");
+					Ui.WaitFor(delegate { return info.Text.StartsWith("No connection"); });
+					Assert.Equal("No connection to the Live Update server.", info.Text);
+					select.Close();
+
+					LiveUpdateArchiveForm archive = new LiveUpdateArchiveForm();
+					archive.Show();
+					info = Ui.Field<TextBox>(archive, "mTextBoxInfo");
+					Ui.WaitFor(delegate { return info.Text.StartsWith("No connection"); });
+					Assert.Equal("No connection to the Live Update server.", info.Text);
+					archive.Close();
+				});
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = proxy;
+			}
+		}
+	}
+}
