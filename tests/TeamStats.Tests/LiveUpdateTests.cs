@@ -20,12 +20,21 @@ namespace GalroVik.TeamStats.Tests
 	{
 		private Process mServer;
 
-		public LeagueServerFixture()
+		/// <summary>
+		/// A port on this machine where nothing listens.
+		/// </summary>
+		public static int FreePort()
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
+			return port;
+		}
+
+		public LeagueServerFixture()
+		{
+			int port = FreePort();
 
 			string exe = Path.GetFullPath(Path.Combine(Run.TestDirectory, "../../../../stubs/LeagueServer/bin/Debug/LeagueServer.exe"));
 			ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + port);
@@ -227,12 +236,8 @@ namespace GalroVik.TeamStats.Tests
 		public void WithoutTheServerDownloadsReportNoConnectionAndTheListsSaySo()
 		{
 			Tests.Leagues.Clean();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int deadPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
 			IWebProxy proxy = WebRequest.DefaultWebProxy;
-			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + deadPort);
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + LeagueServerFixture.FreePort());
 			try
 			{
 				Ui.Run(delegate
