@@ -76,12 +76,17 @@ namespace GalroVik.TeamStats.Tests
 		}
 
 		/// <summary>
-		/// Ticks the check boxes of the select form once its list is there, then closes it.
+		/// The check boxes of the select form, once its list is there.
 		/// </summary>
-		static void TickAndClose(LiveUpdateSelectForm dialog, params int[] boxes)
+		static CheckBox[] ListedLeagues(LiveUpdateSelectForm dialog)
 		{
 			Ui.WaitFor(delegate { return Ui.Field<Panel>(dialog, "mScrollPanelLeagues").Visible; });
-			CheckBox[] checkBoxes = Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague");
+			return Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague");
+		}
+
+		static void TickAndClose(LiveUpdateSelectForm dialog, params int[] boxes)
+		{
+			CheckBox[] checkBoxes = ListedLeagues(dialog);
 			foreach (int box in boxes)
 				checkBoxes[box].Checked = true;
 			dialog.DialogResult = DialogResult.OK;
@@ -101,8 +106,7 @@ namespace GalroVik.TeamStats.Tests
 				MainForm form = Start();
 				Ui.WhenShown<LiveUpdateSelectForm>(delegate(LiveUpdateSelectForm dialog)
 				{
-					Ui.WaitFor(delegate { return Ui.Field<Panel>(dialog, "mScrollPanelLeagues").Visible; });
-					CheckBox[] boxes = Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague");
+					CheckBox[] boxes = ListedLeagues(dialog);
 					Assert.Equal("England - Premier 2004-05", boxes[0].Text);
 					Assert.Equal("Spain - Liga 2005", boxes[1].Text);
 					Assert.Equal("Italy - Serie A 2005", boxes[2].Text);
@@ -133,7 +137,7 @@ namespace GalroVik.TeamStats.Tests
 				MainForm form = Start();
 				Ui.WhenShown<LiveUpdateSelectForm>(delegate(LiveUpdateSelectForm dialog)
 				{
-					Assert.Single(Ui.Field<CheckBox[]>(dialog, "mCheckBoxLeague"));
+					Assert.Single(ListedLeagues(dialog));
 					TickAndClose(dialog, 0);
 				});
 				ToolBar toolBar = Ui.Field<ToolBar>(form, "mToolBar");
