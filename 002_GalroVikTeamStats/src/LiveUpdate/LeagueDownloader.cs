@@ -157,7 +157,8 @@ namespace GalroVik.TeamStats.LiveUpdate
 				string outfile = Path.Combine(Utils.AppDirectory, filename);
 				// Written to a part file that then takes the place of any existing file of the same
 				// name, so a page repainting meanwhile never reads a half-written league.
-				writer = new BinaryWriter(new FileStream(outfile + ".part", FileMode.Create, FileAccess.Write, FileShare.None));
+				string partfile = outfile + ".part";
+				writer = new BinaryWriter(new FileStream(partfile, FileMode.Create, FileAccess.Write, FileShare.None));
 
 				byte[] buffer = new byte[256];
 				int bytesRead = reader.Read(buffer, 0, 256);
@@ -167,9 +168,9 @@ namespace GalroVik.TeamStats.LiveUpdate
 				}
 				writer.Close();
 				if (File.Exists(outfile)) {
-					File.Replace(outfile + ".part", outfile, null);
+					File.Replace(partfile, outfile, null);
 				} else {
-					File.Move(outfile + ".part", outfile);
+					File.Move(partfile, outfile);
 				}
 			}
 			finally {
