@@ -129,7 +129,7 @@ namespace GalroVik.TeamStats
 			mTabControlMain = new TabControl();
 			mTabControlMain.Parent = this;
 			mTabControlMain.Top = 15;
-			mTabControlMain.Size = new Size(244, height - 49);
+			mTabControlMain.Size = new Size(244, height - 63);
 			mTabControlMain.Font = new Font("Tahoma", 8f, FontStyle.Regular);
 			mTabControlMain.SelectedIndex = 0;
 			mTabControlMain.SelectedIndexChanged +=
@@ -163,10 +163,6 @@ namespace GalroVik.TeamStats
 			mComboBoxSeason.Bounds = new Rectangle(134, height - 48, 72, 20);
 			mComboBoxSeason.SelectedIndexChanged +=
 				new EventHandler(ComboBoxSeason_SelectedIndexChanged);
-
-			// The tab control's foot overlaps the combos; they are drawn above it.
-			mComboBoxLeague.BringToFront();
-			mComboBoxSeason.BringToFront();
 
 			#endregion
 

@@ -164,6 +164,9 @@ namespace GalroVik.TeamStats.Tests
 				bar.Value = bar.Maximum - bar.LargeChange + 1;
 				Assert.Equal(30 - perPage, bar.Value);
 				Ui.Paint(page);
+				// The last row ends above the league and season combos.
+				Point lastRowFoot = form.PointToClient(page.PointToScreen(new Point(0, 22 + perPage * 13)));
+				Assert.InRange(lastRowFoot.Y, 0, Combo(form, "mComboBoxLeague").Top);
 				form.Close();
 			});
 		}
