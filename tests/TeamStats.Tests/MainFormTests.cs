@@ -210,12 +210,17 @@ namespace GalroVik.TeamStats.Tests
 				Type(away[0], "4");
 				Ui.Click(page, "mButtonRoundNext");
 
-				// Round 3: the first match moves past the second by its new date.
+				// Round 3: 2-2 typed for the second match, then the first match moves past it by
+				// its new date; the round shows both.
 				Ui.Paint(page);
+				Type(home[1], "2");
+				Type(away[1], "2");
 				DateTimePicker picker = Ui.Field<DateTimePicker[]>(page, "mDateTimePickerMatchDate")[0];
 				Ui.Call(picker, "OnDropDown", EventArgs.Empty);
 				picker.Value = new DateTime(2005, 1, 9);
 				Ui.Call(picker, "OnGotFocus", EventArgs.Empty);
+				Ui.Paint(page);
+				Assert.Equal("2-2", home[0].Text + "-" + away[0].Text);
 				form.Close();
 			});
 
@@ -225,6 +230,7 @@ namespace GalroVik.TeamStats.Tests
 			Assert.False(((Match)matches[1]).IsPlayed);
 			Match chelseaEverton = (Match)matches[2];
 			Assert.Equal("4-4", chelseaEverton.HomeGoals + "-" + chelseaEverton.AwayGoals);
+			Assert.Equal("2-2", ((Match)matches[4]).HomeGoals + "-" + ((Match)matches[4]).AwayGoals);
 			Match last = (Match)matches[5];
 			Assert.Equal(new DateTime(2005, 1, 9), last.Date);
 			Assert.Equal("Arsenal", last.HomeTeamName);

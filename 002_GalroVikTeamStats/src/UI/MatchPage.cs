@@ -68,6 +68,8 @@ namespace GalroVik.TeamStats.UI
 				Match match = (Match)mMatchList[index + mScrollPos];
 				if (match.Date != dtp.Value)
 				{
+					// Typed results are saved before the reload below refills the boxes.
+					this.SaveChangedResults();
 					match.Date = dtp.Value;
 					match.Save();
 					League league = this.mAppState.CurrentLeague;
