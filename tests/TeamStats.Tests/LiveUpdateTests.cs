@@ -117,10 +117,39 @@ namespace GalroVik.TeamStats.Tests
 				});
 				Ui.Click(form, "mMenuItemSelectLeagues");
 				Assert.True(new LeagueListManager().IsLocalActiveListAvailable());
+
+				// Opened again, the form lists the saved list with the ticks kept.
+				Ui.WhenShown<LiveUpdateSelectForm>(delegate(LiveUpdateSelectForm dialog)
+				{
+					CheckBox[] boxes = ListedLeagues(dialog);
+					Assert.Equal(3, Ui.Field<Panel>(dialog, "mScrollPanelLeagues").Controls.Count);
+					Assert.False(boxes[2].InvokeRequired);
+					Assert.True(boxes[0].Checked && boxes[2].Checked);
+					TickAndClose(dialog, 1);
+				});
+				ShowSlowly(new LiveUpdateSelectForm());
 				form.Close();
 			});
 			AppState.Instance.Load();
-			Assert.Equal(new object[] { 1, 4 }, Ui.Items(AppState.Instance.DownloadLeagueList));
+			Assert.Equal(new object[] { 1, 3, 4 }, Ui.Items(AppState.Instance.DownloadLeagueList));
+		}
+
+		/// <summary>
+		/// Shows a dialog as the menu does, on a device slow enough that a list read from the
+		/// saved file is ready while the dialog is still getting its window.
+		/// </summary>
+		static void ShowSlowly(Form dialog)
+		{
+			bool held = false;
+			dialog.VisibleChanged += delegate
+			{
+				if (!held)
+				{
+					held = true;
+					Thread.Sleep(500);
+				}
+			};
+			dialog.ShowDialog();
 		}
 
 		[Fact]
@@ -208,6 +237,17 @@ namespace GalroVik.TeamStats.Tests
 				Ui.Click(form, "mMenuItemDownloadArchive");
 				Assert.Equal(new object[] { "Premier" }, ComboLeagues(form));
 				Assert.Equal(new object[] { "2004-05", "2003-04" }, Ui.Items(Ui.Field<ComboBox>(form, "mComboBoxSeason").Items));
+
+				// Opened again, the form shows the saved tree.
+				Ui.WhenShown<LiveUpdateArchiveForm>(delegate(LiveUpdateArchiveForm dialog)
+				{
+					TreeView tree = Ui.Field<TreeView>(dialog, "mTreeView");
+					Ui.WaitFor(delegate { return tree.Visible; });
+					Assert.False(tree.InvokeRequired);
+					Assert.Equal(3, tree.Nodes.Count);
+					dialog.DialogResult = DialogResult.Cancel;
+				});
+				ShowSlowly(new LiveUpdateArchiveForm());
 				form.Close();
 			});
 		}

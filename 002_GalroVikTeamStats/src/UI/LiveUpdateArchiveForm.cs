@@ -105,10 +105,11 @@ namespace GalroVik.TeamStats.UI {
 
 		/// <summary>
 		/// The list is fetched on a worker thread so the form can show and stay responsive while
-		/// downloading.
+		/// downloading. It starts once the form is shown, when the form's Invoke calls reach the UI
+		/// thread.
 		/// </summary>
-		protected override void OnLoad(EventArgs e) {
-			base.OnLoad(e);
+		protected override void OnShown(EventArgs e) {
+			base.OnShown(e);
 			Thread thread = new Thread(new ThreadStart(LoadLeagueList));
 			thread.Start();
 		}
@@ -133,15 +134,13 @@ namespace GalroVik.TeamStats.UI {
 
 		/// <summary>
 		/// Runs on the UI thread: a control first shown from the worker thread gets its window there
-		/// and is never painted. The refresh paints a tree shown before the form itself is, as
-		/// happens when the list is read from the local file.
+		/// and is never painted.
 		/// </summary>
 		private void ShowTree(object sender, EventArgs e) {
 			mTreeView.Nodes.AddRange(mArchiveNodes);
 
 			mTextBoxInfo.Visible = false;
 			mTreeView.Visible = true;
-			mTreeView.Refresh();
 		}
 
 		private void TreeView_AfterCheck(object sender, TreeViewEventArgs e) {

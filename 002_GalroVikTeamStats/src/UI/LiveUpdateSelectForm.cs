@@ -98,10 +98,12 @@ namespace GalroVik.TeamStats.UI {
 
 		/// <summary>
 		/// Select mode fetches the list on a worker thread; add mode already has its list and fills
-		/// the panel straight away.
+		/// the panel straight away. Both wait until the form is shown: while Mono is still making
+		/// the form's window, Invoke runs on the calling thread, and the worker would make the
+		/// list's windows itself.
 		/// </summary>
-		protected override void OnLoad(EventArgs e) {
-			base.OnLoad(e);
+		protected override void OnShown(EventArgs e) {
+			base.OnShown(e);
 
 			if (mMode == FormMode.SelectLeagues) {
 				Thread thread = new Thread(new ThreadStart(LoadLeagueList));
