@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -187,17 +188,19 @@ namespace GalroVik.TeamStats.Tests
 		public void DownloadThisLeagueFetchesTheCurrentLeagueAgainOrFindsItIsNotHeld()
 		{
 			Tests.Leagues.Clean();
-			Tests.Leagues.Make("Premier", 2004, true,
-				new string[] { "Arsenal", "Chelsea", "Fulham", "Villa", "Everton", "Liverpool" }, "1;2004-08-14;1;2;0;5");
+			// The server's Liga 2005 has four teams; the shown one two.
+			Tests.Leagues.Make("Liga", 2005, false, new string[] { "Betis", "Sevilla" }, "1;2005-03-05;1;2;5;0");
 			Ui.Run(delegate
 			{
 				MainForm form = Start();
 				Ui.Click(form, "mMenuItemDownloadThisLeague");
+				Assert.True(form.Visible);
 				TablePage page = Ui.Field<TablePage>(form, "mTabPageTable");
 				Ui.Paint(page);
-				TableTeam top = (TableTeam)Ui.Field<Table>(page, "mTable").TeamList[0];
-				Assert.Equal("Arsenal", top.Name);
-				Assert.Equal(9, top.Points);
+				ArrayList teams = Ui.Field<Table>(page, "mTable").TeamList;
+				Assert.Equal(4, teams.Count);
+				Assert.Equal("Barcelona", ((TableTeam)teams[0]).Name);
+				Assert.Equal(6, ((TableTeam)teams[0]).Points);
 				form.Close();
 
 				League notHeld = Tests.Leagues.Make("Local", 2026, false, new string[] { "A", "B" });

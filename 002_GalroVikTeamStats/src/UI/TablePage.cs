@@ -88,9 +88,9 @@ namespace GalroVik.TeamStats.UI
 			
 			int y = cTopOffset;
 			{
-				// The loop end is the first visible row plus one page, capped by the team count,
-				// so with 20 teams, 15 per page and scroll value 5 it draws rows 5 to 19.
-				int maxTeams = Math.Min(mTeamsPerPage, league.TeamCount) + mVScrollBar.Value;
+				// The loop end is the first visible row plus one page, capped by the cached table's
+				// team count, so with 20 teams, 15 per page and scroll value 5 it draws rows 5 to 19.
+				int maxTeams = Math.Min(mTeamsPerPage, mTable.TeamList.Count) + mVScrollBar.Value;
 
 				TableTeam tt;
 				for (int i = mVScrollBar.Value; i < maxTeams; i++) 
