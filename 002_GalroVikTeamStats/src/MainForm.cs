@@ -181,7 +181,7 @@ namespace GalroVik.TeamStats
 			mToolBar.ButtonClick += new ToolBarButtonClickEventHandler(ToolBar_ButtonClick);
 			ToolBarButton button = new ToolBarButton();
 			button.ImageIndex = 0;
-			button.Style = ToolBarButtonStyle.Separator;
+			button.Style = ToolBarButtonStyle.PushButton;
 			mToolBar.Buttons.Add(button);
 
 			#endregion
@@ -206,11 +206,16 @@ namespace GalroVik.TeamStats
 		}
 
 		/// <summary>
-		/// State is saved before the live update files are removed, so a failure while deleting
-		/// cannot lose the saved selection.
+		/// Typed match results are saved as on a tab or league change. State is saved before the
+		/// live update files are removed, so a failure while deleting cannot lose the saved
+		/// selection.
 		/// </summary>
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
+			if (mAppState.Mode == LeagueViewMode.Matches)
+			{
+				mTabPageMatches.SaveChangedResults();
+			}
 			mAppState.Save();
 
 			// Delete live update data files if they exist

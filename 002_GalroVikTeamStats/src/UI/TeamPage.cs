@@ -211,13 +211,13 @@ namespace GalroVik.TeamStats.UI
 				mVScrollBar.LargeChange = mMatchesPerPage;
 
 				// Places the next unplayed match about three quarters down the page, e.g. index 30
-				// with 16 rows gives 30 - 12 = 18; clamped to the valid range.
+				// with 16 rows gives 30 - 12 = 18; clamped to the usable range.
 				int val = GetCurrentMatchIndex() - 3 * (mMatchesPerPage / 4);
 				if (val < 0) {
 					val = 0;
 				}
-				if (val > mVScrollBar.Maximum) {
-					val = mVScrollBar.Maximum;
+				if (val > mVScrollBar.Maximum - mVScrollBar.LargeChange + 1) {
+					val = mVScrollBar.Maximum - mVScrollBar.LargeChange + 1;
 				}
 
 				mVScrollBar.ValueChanged -= mVScrollbar_ValueChanged;
