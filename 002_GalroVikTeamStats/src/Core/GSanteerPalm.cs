@@ -92,9 +92,9 @@ namespace GalroVik.TeamStats.LiveUpdate
 				}
 				catch (WebException ex)
 				{
-					// Only a failed connect counts as unreachable; a timeout, an HTTP error status
-					// or any other web failure still reports the server as available.
-					available = ex.Status != WebExceptionStatus.ConnectFailure;
+					// Only an HTTP error status shows that the server answered; a failed connect or
+					// name lookup, a timeout or any other web failure reports it as unreachable.
+					available = ex.Status == WebExceptionStatus.ProtocolError;
 				}
 			}
 			finally
@@ -151,12 +151,22 @@ namespace GalroVik.TeamStats.LiveUpdate
 			mIsThreadRunning = true;
 			LogMsg(Language.GetString("liveupdate", "checkingnew"));
 			string lastSyncPath = Path.Combine(Utils.AppDirectory, cLastSyncActiveListFilename);
-			IList oldList = ParseActiveXml(GetLocalXml(lastSyncPath));
-			// Downloading also overwrites the last-sync file, so the next check compares against
-			// this list; the old list must be read first, on the line above.
-			IList newList = ParseActiveXml(GetRemoteXml(cActiveListUrl, lastSyncPath));
-			mAddedLeagueList = CreateAddedLeagueList(oldList, newList);
-			LogLine(Language.GetString("liveupdate", "done"));
+			// A list that cannot be had or read is logged and counts as no new leagues, so the
+			// finished event still comes and the download goes on.
+			try
+			{
+				IList oldList = ParseActiveXml(GetLocalXml(lastSyncPath));
+				// Downloading also overwrites the last-sync file, so the next check compares
+				// against this list; the old list must be read first, on the line above.
+				IList newList = ParseActiveXml(GetRemoteXml(cActiveListUrl, lastSyncPath));
+				mAddedLeagueList = CreateAddedLeagueList(oldList, newList);
+				LogLine(Language.GetString("liveupdate", "done"));
+			}
+			catch (Exception ex)
+			{
+				mAddedLeagueList = new ArrayList();
+				LogLine(Language.GetString("liveupdate", "failed") + " - " + ex.Message);
+			}
 			if (mAddedLeagueList.Count > 0)
 			{
 				LogLine(string.Format(Language.GetString("liveupdate", "newleaguesfound"), mAddedLeagueList.Count) + "\r\n");

@@ -108,7 +108,7 @@ namespace GalroVik.TeamStats.LiveUpdate
 			mIsThreadRunning = true;
 			LogLine(Language.GetString("liveupdate", "downloadingleague"));
 
-			string urlString = String.Format("{0}?name={1}&year={2}", cLeagueBaseUrl, mLeague.Name, mLeague.Year);
+			string urlString = String.Format("{0}?name={1}&year={2}", cLeagueBaseUrl, Uri.EscapeDataString(mLeague.Name), mLeague.Year);
 			try {
 				string filename = DownloadLeagueFile(urlString);
 				LogLine(filename + "..." + Language.GetString("liveupdate", "ok"));

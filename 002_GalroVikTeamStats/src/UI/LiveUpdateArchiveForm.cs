@@ -121,14 +121,23 @@ namespace GalroVik.TeamStats.UI {
 			LeagueListManager listManager = new LeagueListManager();
 			ConnectionTester  connectionTester = new ConnectionTester();
 
-			if (listManager.IsLocalArchiveListAvailable() || connectionTester.IsConnectionAvailable()) {		
-				ArrayList leagueList = (ArrayList)listManager.GetArchiveList();
+			try {
+				if (listManager.IsLocalArchiveListAvailable() || connectionTester.IsConnectionAvailable()) {		
+					ArrayList leagueList = (ArrayList)listManager.GetArchiveList();
 
-				mArchiveNodes = (TreeNode[])leagueList.ToArray(new TreeNode().GetType());
+					mArchiveNodes = (TreeNode[])leagueList.ToArray(new TreeNode().GetType());
 
-				this.Invoke(new EventHandler(ShowTree));
-			} else {
-				mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+					this.Invoke(new EventHandler(ShowTree));
+				} else {
+					mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+				}
+			} catch (Exception) {
+				// A list that cannot be had or read shows as no connection; a form closed
+				// meanwhile has no window left to invoke on, and shows nothing.
+				try {
+					mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+				} catch (InvalidOperationException) {
+				}
 			}
 		}
 
@@ -237,8 +246,8 @@ namespace GalroVik.TeamStats.UI {
 				case CheckState.Fully:
 					node.Checked = true;
 
-					if (!node.Text.StartsWith("*")) {
-						node.Text = "*" + node.Text;
+					if (node.Text.StartsWith("*")) {
+						node.Text = node.Text.Substring(1);
 					}
 					break;
 			}

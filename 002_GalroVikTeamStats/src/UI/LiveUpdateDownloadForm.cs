@@ -135,8 +135,12 @@ namespace GalroVik.TeamStats.UI
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			e.Graphics.DrawRectangle(new Pen(Color.Black),0,0,Width - 1,Height - 1);
-			e.Graphics.DrawIcon(Utils.LoadEmbeddedIcon("GalroVik.TeamStats.LiveUpdate.ico",32,32),10,20);
+			using (Pen pen = new Pen(Color.Black))
+			using (Icon icon = Utils.LoadEmbeddedIcon("GalroVik.TeamStats.LiveUpdate.ico",32,32))
+			{
+				e.Graphics.DrawRectangle(pen,0,0,Width - 1,Height - 1);
+				e.Graphics.DrawIcon(icon,10,20);
+			}
 		}
 
 		protected override void OnLoad(EventArgs e)
@@ -145,7 +149,15 @@ namespace GalroVik.TeamStats.UI
 
 			// Each run starts a fresh log rather than appending to the previous one.
 			AppState.Instance.LiveUpdateLog = Language.GetString("liveupdate","started") + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + "\r\n\r\n";
-			
+		}
+
+		/// <summary>
+		/// The steps start once the form is shown: while Mono is still making the form's window,
+		/// Invoke runs on the calling thread.
+		/// </summary>
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
 			TestConnection();
 		}
 
@@ -179,8 +191,8 @@ namespace GalroVik.TeamStats.UI
 			connTest.Log += new LogEventHandler(AppState.Instance.LiveUpdate_Log);
 			connTest.LiveUpdateStateChanged += new LiveUpdateEventHandler(LeagueDownloader_DownloadStateChanged);
 			connTest.TestConnectionAsync();
-			// Events can arrive on another thread, which is why later steps and closing go through
-			// Invoke.
+			// Events arrive on another thread and are handed to the UI thread, so this is set
+			// before any of them is handled.
 			mIsAsyncRunning = true;
 		}
 
@@ -233,11 +245,17 @@ namespace GalroVik.TeamStats.UI
 		}
 
 		/// <summary>
-		/// This may run off the UI thread. Closing and starting the list download are marshalled
-		/// with Invoke.
+		/// The events come on the workers' threads and are handed to the UI thread, so the steps
+		/// and the controls are handled there, in the order the events came.
 		/// </summary>
 		public void LeagueDownloader_DownloadStateChanged(object sender, LiveUpdateEvent liveUpdateEvent)
 		{
+			if (this.InvokeRequired)
+			{
+				this.Invoke(new LiveUpdateEventHandler(LeagueDownloader_DownloadStateChanged), new object[] { sender, liveUpdateEvent });
+				return;
+			}
+
 			switch (liveUpdateEvent)
 			{
 				case LiveUpdateEvent.NoConnection:
@@ -275,8 +293,6 @@ namespace GalroVik.TeamStats.UI
 					}
 					else
 					{
-						// Closing goes through Invoke, so the form is closed from its own UI
-						// thread.
 						this.Invoke(new EventHandler(CloseForm));
 					}
 					break;

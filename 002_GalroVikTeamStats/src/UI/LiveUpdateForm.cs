@@ -71,9 +71,13 @@ namespace GalroVik.TeamStats.UI
 			this.Text = Language.GetString("liveupdateform", "title");
 		}
 
-		protected override void OnActivated(EventArgs e)
+		/// <summary>
+		/// The list is loaded once, when the form is shown, and not again each time it is
+		/// activated.
+		/// </summary>
+		protected override void OnShown(EventArgs e)
 		{
-			base.OnActivated (e);
+			base.OnShown (e);
 
 			System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.LoadLeagueList));
 			thread.Start();
@@ -102,27 +106,52 @@ namespace GalroVik.TeamStats.UI
 			mIsLeagueListDownloaded = false;
 			AppState state = AppState.Instance;
 
-			if (state.AvailableLeagueList != null || new LiveUpdate.ConnectionTester().IsConnectionAvailable())
+			try
 			{
-				if (state.AvailableLeagueList == null)
+				if (state.AvailableLeagueList != null || new LiveUpdate.ConnectionTester().IsConnectionAvailable())
 				{
-					LeagueDownloader downloader = new LeagueDownloader();
-					state.AvailableLeagueList = downloader.GetActiveLeagueList();
+					if (state.AvailableLeagueList == null)
+					{
+						LeagueDownloader downloader = new LeagueDownloader();
+						state.AvailableLeagueList = downloader.GetActiveLeagueList();
+					}
+
+					mCheckBoxLeague = new CheckBox[state.AvailableLeagueList.Count];
+
+					// The form invokes: the hidden panel has no window yet, so its own Invoke
+					// would run on this thread.
+					for (mLeagueListIndex = 0; mLeagueListIndex < state.AvailableLeagueList.Count; mLeagueListIndex++)
+						this.Invoke(new EventHandler(this.AddLeague));
+
+					this.Invoke(new EventHandler(this.ShowScrollPanel));
+					mIsLeagueListDownloaded = true;
 				}
-
-				mCheckBoxLeague = new CheckBox[state.AvailableLeagueList.Count];
-
-				for (mLeagueListIndex = 0; mLeagueListIndex < state.AvailableLeagueList.Count; mLeagueListIndex++)
-					mScrollPanelLeagues.Invoke(new EventHandler(this.AddLeague));
-
-				mTextBoxInfo.Visible = false;
-				mScrollPanelLeagues.Visible = true;
-				mIsLeagueListDownloaded = true;
+				else
+				{
+					mTextBoxInfo.Invoke(new EventHandler(this.SetTextNoConnection));
+				}
 			}
-			else
+			catch (Exception)
 			{
-				mTextBoxInfo.Invoke(new EventHandler(this.SetTextNoConnection));
+				// A list that cannot be had or read shows as no connection; a form closed
+				// meanwhile has no window left to invoke on, and shows nothing.
+				try
+				{
+					mTextBoxInfo.Invoke(new EventHandler(this.SetTextNoConnection));
+				}
+				catch (InvalidOperationException)
+				{
+				}
 			}
+		}
+
+		/// <summary>
+		/// Runs on the UI thread, which then paints the list.
+		/// </summary>
+		private void ShowScrollPanel(object sender, EventArgs e)
+		{
+			mTextBoxInfo.Visible = false;
+			mScrollPanelLeagues.Visible = true;
 		}
 
 		private void AddLeague(object sender, EventArgs e)

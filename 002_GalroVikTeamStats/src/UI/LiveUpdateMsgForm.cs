@@ -26,8 +26,12 @@ namespace GalroVik.TeamStats.UI
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint (e);
-			e.Graphics.DrawRectangle(new Pen(Color.Black, 1), 0, 0,this.Width-1,this.Height-1);
-			e.Graphics.DrawIcon(Utils.LoadEmbeddedIcon("GalroVik.TeamStats.LiveUpdate.ico", 32, 32), 10, 20);
+			using (Pen pen = new Pen(Color.Black, 1))
+			using (Icon icon = Utils.LoadEmbeddedIcon("GalroVik.TeamStats.LiveUpdate.ico", 32, 32))
+			{
+				e.Graphics.DrawRectangle(pen, 0, 0,this.Width-1,this.Height-1);
+				e.Graphics.DrawIcon(icon, 10, 20);
+			}
 		}
 	}
 }

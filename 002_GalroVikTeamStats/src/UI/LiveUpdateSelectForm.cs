@@ -141,11 +141,20 @@ namespace GalroVik.TeamStats.UI {
 			LeagueListManager listManager = new LeagueListManager();
 			ConnectionTester  connectionTester = new ConnectionTester();
 
-			if (listManager.IsLocalActiveListAvailable() || connectionTester.IsConnectionAvailable()) {
-				mLeagueList = listManager.GetActiveList();
-				PopulateScrollPanel();			
-			} else {
-				mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+			try {
+				if (listManager.IsLocalActiveListAvailable() || connectionTester.IsConnectionAvailable()) {
+					mLeagueList = listManager.GetActiveList();
+					PopulateScrollPanel();			
+				} else {
+					mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+				}
+			} catch (Exception) {
+				// A list that cannot be had or read shows as no connection; a form closed
+				// meanwhile has no window left to invoke on, and shows nothing.
+				try {
+					mTextBoxInfo.Invoke(new EventHandler(SetTextNoConnection));
+				} catch (InvalidOperationException) {
+				}
 			}
 		}
 
