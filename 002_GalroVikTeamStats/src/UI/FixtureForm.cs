@@ -242,6 +242,7 @@ namespace GalroVik.TeamStats.UI
 				{
 					GoToRound(selectRoundForm.SelectedRound);
 				}
+				selectRoundForm.Dispose();
 			}
 		}
 

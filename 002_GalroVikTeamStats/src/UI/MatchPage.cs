@@ -203,6 +203,7 @@ namespace GalroVik.TeamStats.UI
 					InvalidateData();
 					Invalidate();
 				}
+				srf.Dispose();
 			}
 		}
 

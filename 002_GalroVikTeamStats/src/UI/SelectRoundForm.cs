@@ -14,9 +14,9 @@ namespace GalroVik.TeamStats.UI
 		private const int cYstart = 25 ;
 		private const int cRoundsPerRow = 10;
 
-		private readonly System.Drawing.Font cMainFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Regular);
-		private readonly System.Drawing.SolidBrush cLabelBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
-		private readonly System.Drawing.SolidBrush cDataBrush = new System.Drawing.SolidBrush(Color.Blue);
+		private static readonly System.Drawing.Font cMainFont = new System.Drawing.Font("Microsoft Sans Serif", 10, System.Drawing.FontStyle.Regular);
+		private static readonly System.Drawing.SolidBrush cLabelBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+		private static readonly System.Drawing.SolidBrush cDataBrush = new System.Drawing.SolidBrush(Color.Blue);
 
 		private int mRoundCount;
 		private int mSelectedRound = -1;
