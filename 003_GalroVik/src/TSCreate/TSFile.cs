@@ -28,7 +28,7 @@ namespace GalroVik.TSCreate
             get 
             {
                 if (mWarningMessage != "")
-                    return mWarningMessage.Split('|');
+                    return mWarningMessage.TrimEnd('|').Split('|');
                 else
                     return new string[0];
             }
@@ -125,7 +125,7 @@ namespace GalroVik.TSCreate
             }
 
             mLeague = new League();
-            mLeague.Name = props["leaguename"];
+            mLeague.Name = props["leaguename"].Trim();
             mLeague.WinPoints = StringToInt(props["winpoints"], 3);
             mLeague.DrawPoints = StringToInt(props["drawpoints"], 1);
             mLeague.LossPoints = StringToInt(props["losspoints"], 0);

@@ -24,8 +24,8 @@ namespace GalroVik.TSCreate
 		}
 
 		/// <summary>
-		/// Warnings are stored as one '|'-joined string; the trailing separator yields an empty
-		/// last entry.
+		/// Warnings are stored as one '|'-joined string; the trailing separator is dropped before
+		/// the split, so no empty last entry comes back.
 		/// </summary>
 		public string[] Warnings
 		{
@@ -33,7 +33,7 @@ namespace GalroVik.TSCreate
 			{
 				if (mWarningMessage != "")
 				{
-					string message = mWarningMessage;
+					string message = mWarningMessage.TrimEnd('|');
 					return message.Split(new char[]{'|'});
 				}
 				else

@@ -187,11 +187,11 @@ namespace GalroVik.TeamStats.Core
 
 		/// <summary>
 		/// Position p maps to bit p-1, so position 3 tests the value 4. TableLines is 64 bits wide,
-		/// so only positions 1 to 64 can be marked.
+		/// so only positions 1 to 64 can be marked; position 64 is the sign bit.
 		/// </summary>
 		public bool IsTableLine(int position)
 		{
-			return ((long)(Math.Pow(2, position-1)) & mTableLines) > 0;
+			return ((long)(Math.Pow(2, position-1)) & mTableLines) != 0;
 		}
 
 		/// <summary>
