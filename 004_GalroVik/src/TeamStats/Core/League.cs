@@ -38,16 +38,6 @@ namespace GalroVik.TeamStats.Core
 		private bool mIsSplit = false;
 
 		/// <summary>
-		/// The finalizer clears the match list, which also empties any list another owner still
-		/// holds a reference to.
-		/// </summary>
-		~League()
-		{
-			if (mArrMatches != null)
-				mArrMatches.Clear();
-		}
-
-		/// <summary>
 		/// The name of the league.
 		/// </summary>
 		public string Name
@@ -79,12 +69,9 @@ namespace GalroVik.TeamStats.Core
 		public ArrayList TeamList
 		{
 			get { return mArrTeams; }
-			// Assigning a new list clears the old one first, so callers must not keep using the
-			// list they passed in earlier.
+			// The old list is left as it is, since another owner may still use it.
 			set 
 			{
-				if (mArrTeams != null)
-					mArrTeams.Clear();
 				mArrTeams = value; 
 			}
 		}
@@ -96,8 +83,6 @@ namespace GalroVik.TeamStats.Core
 			get { return mArrMatches; }
 			set 
 			{
-				if (mArrMatches != null)
-					mArrMatches.Clear();
 				mArrMatches = value; 
 			}
 		}
