@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using GalroVik.TeamStats.Core;
@@ -50,11 +51,51 @@ namespace GalroVik.TeamStats.Tests
 			reader.IsBackground = true;
 			reader.Start();
 			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+			// Forms opened without the main form find their texts loaded, as the main form does.
+			Util.Language.GetInstance().Load();
 		}
 
 		public void Dispose()
 		{
 			mServer.Kill();
+		}
+	}
+
+	/// <summary>
+	/// A server on this machine, reached as the program's proxy, that gives every request the
+	/// same XML reply a delay after the request came.
+	/// </summary>
+	class FixedReplyServer
+	{
+		public int Requests;
+		public int Answered;
+		public readonly IWebProxy Proxy;
+
+		public FixedReplyServer(string xml, int delay)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Proxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+			byte[] reply = Encoding.UTF8.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/xml\r\nConnection: close\r\n\r\n" + xml);
+			Thread thread = new Thread(delegate()
+			{
+				while (true)
+				{
+					using (TcpClient client = listener.AcceptTcpClient())
+					{
+						StreamReader reader = new StreamReader(client.GetStream());
+						while (!string.IsNullOrEmpty(reader.ReadLine()))
+						{
+						}
+						Requests++;
+						Thread.Sleep(delay);
+						client.GetStream().Write(reply, 0, reply.Length);
+						Answered++;
+					}
+				}
+			});
+			thread.IsBackground = true;
+			thread.Start();
 		}
 	}
 
@@ -170,8 +211,11 @@ namespace GalroVik.TeamStats.Tests
 					Assert.Single(ListedLeagues(dialog));
 					TickAndClose(dialog, 0);
 				});
+				// A tap on the middle of the toolbar's button, where its image shows.
 				ToolBar toolBar = Ui.Field<ToolBar>(form, "mToolBar");
-				Ui.Call(form, "ToolBar_ButtonClick", toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[0]));
+				MouseEventArgs tap = new MouseEventArgs(MouseButtons.Left, 1, toolBar.ButtonSize.Width / 2, toolBar.ButtonSize.Height / 2, 0);
+				Ui.Call(toolBar, "OnMouseDown", tap);
+				Ui.Call(toolBar, "OnMouseUp", tap);
 				Assert.Equal(new object[] { "Liga", "Premier", "Serie A" }, Sorted(ComboLeagues(form)));
 				form.Close();
 			});
@@ -279,38 +323,127 @@ namespace GalroVik.TeamStats.Tests
 			});
 		}
 
-		[Fact]
-		public void WithoutTheServerDownloadsReportNoConnectionAndTheListsSaySo()
+		/// <summary>
+		/// Runs the forms with the program's requests sent through the given proxy.
+		/// </summary>
+		static void RunThrough(IWebProxy through, ThreadStart body)
 		{
-			Tests.Leagues.Clean();
 			IWebProxy proxy = WebRequest.DefaultWebProxy;
-			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + LeagueServerFixture.FreePort());
+			WebRequest.DefaultWebProxy = through;
 			try
 			{
-				Ui.Run(delegate
-				{
-					LiveUpdateDownloadForm download = new LiveUpdateDownloadForm(new object[] { 1 }, true);
-					download.ShowDialog();
-					Assert.Equal(LiveUpdateDownloadForm.FormResult.NoConnection, download.Result);
-
-					LiveUpdateSelectForm select = new LiveUpdateSelectForm();
-					select.Show();
-					TextBox info = Ui.Field<TextBox>(select, "mTextBoxInfo");
-					Ui.WaitFor(delegate { return info.Text.StartsWith("No connection"); });
-					Assert.Equal("No connection to the Live Update server.", info.Text);
-					select.Close();
-
-					LiveUpdateArchiveForm archive = new LiveUpdateArchiveForm();
-					archive.Show();
-					info = Ui.Field<TextBox>(archive, "mTextBoxInfo");
-					Ui.WaitFor(delegate { return info.Text.StartsWith("No connection"); });
-					Assert.Equal("No connection to the Live Update server.", info.Text);
-					archive.Close();
-				});
+				Ui.Run(body);
 			}
 			finally
 			{
 				WebRequest.DefaultWebProxy = proxy;
+			}
+		}
+
+		/// <summary>
+		/// Opens the select and archive forms; each shows the no-connection text in place of its
+		/// list.
+		/// </summary>
+		static void ListsSayNoConnection()
+		{
+			foreach (Form form in new Form[] { new LiveUpdateSelectForm(), new LiveUpdateArchiveForm() })
+			{
+				form.Show();
+				TextBox info = Ui.Field<TextBox>(form, "mTextBoxInfo");
+				Ui.WaitFor(delegate { return info.Text.StartsWith("No connection"); });
+				Assert.Equal("No connection to the Live Update server.", info.Text);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void WithoutTheServerDownloadsReportNoConnectionAndTheListsSaySo()
+		{
+			Tests.Leagues.Clean();
+			// Nothing listens at the proxy's port; without a proxy the server's name is not found.
+			foreach (IWebProxy noServer in new IWebProxy[] { new WebProxy("http://127.0.0.1:" + LeagueServerFixture.FreePort()), new WebProxy() })
+			{
+				RunThrough(noServer, delegate
+				{
+					LiveUpdateDownloadForm download = new LiveUpdateDownloadForm(new object[] { 1 }, true);
+					download.ShowDialog();
+					Assert.Equal(LiveUpdateDownloadForm.FormResult.NoConnection, download.Result);
+					ListsSayNoConnection();
+				});
+			}
+		}
+
+		[Fact]
+		public void AServerThatAnswersNoListEndsTheDownloadAndTheListsSaySo()
+		{
+			Tests.Leagues.Clean();
+			RunThrough(new FixedReplyServer("<leagues><league id=\"1\">", 0).Proxy, delegate
+			{
+				LiveUpdateDownloadForm download = new LiveUpdateDownloadForm(new object[] { 1 }, true);
+				ArrayList threads = new ArrayList();
+				Ui.Field<Label>(download, "mStatusLabel").TextChanged += delegate { threads.Add(Thread.CurrentThread.ManagedThreadId); };
+				download.ShowDialog();
+				Assert.Equal(LiveUpdateDownloadForm.FormResult.Ok, download.Result);
+				Assert.Contains("Checking for new leagues...failed", AppState.Instance.LiveUpdateLog);
+				// Every step's text came on the UI thread.
+				Assert.Equal(5, threads.Count);
+				foreach (int thread in threads)
+					Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
+				ListsSayNoConnection();
+			});
+		}
+
+		[Fact]
+		public void SelectLeaguesClosedBeforeItsListComesLeavesTheProgramRunning()
+		{
+			Tests.Leagues.Clean();
+			FixedReplyServer slow = new FixedReplyServer("<leagues><league id=\"3\"><name>Liga 2005</name><country>Spain</country></league></leagues>", 300);
+			RunThrough(slow.Proxy, delegate
+			{
+				LiveUpdateSelectForm select = new LiveUpdateSelectForm();
+				select.Show();
+				Ui.WaitFor(delegate { return slow.Requests > 0; });
+				select.Close();
+				Ui.WaitFor(delegate { return slow.Answered == 2; });
+				Thread.Sleep(500);
+				Assert.True(new LeagueListManager().IsLocalActiveListAvailable());
+			});
+		}
+
+		[Fact]
+		public void EarlierLiveUpdateFormListsTheLeaguesOnceFromTheUiThread()
+		{
+			Tests.Leagues.Clean();
+			IList available = new ArrayList();
+			foreach (string name in new string[] { "Liga 2005", "Serie A 2005" })
+			{
+				Util.DownloadableLeague league = new Util.DownloadableLeague();
+				league.Id = available.Count + 3;
+				league.Name = name;
+				available.Add(league);
+			}
+			AppState.Instance.AvailableLeagueList = available;
+			try
+			{
+				Ui.Run(delegate
+				{
+					LiveUpdateForm form = new LiveUpdateForm();
+					form.Show();
+					Panel panel = Ui.Field<Panel>(form, "mScrollPanelLeagues");
+					Ui.WaitFor(delegate { return panel.Visible; });
+					// Activated again, as when the user comes back to it.
+					Ui.Call(form, "OnActivated", EventArgs.Empty);
+					for (DateTime end = DateTime.Now.AddMilliseconds(500); DateTime.Now < end; Thread.Sleep(20))
+						Application.DoEvents();
+					Assert.Equal(2, panel.Controls.Count);
+					Assert.False(panel.InvokeRequired);
+					Assert.False(panel.Controls[1].InvokeRequired);
+					form.Close();
+				});
+			}
+			finally
+			{
+				AppState.Instance.AvailableLeagueList = null;
 			}
 		}
 	}

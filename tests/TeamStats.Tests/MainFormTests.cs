@@ -276,6 +276,26 @@ namespace GalroVik.TeamStats.Tests
 		}
 
 		[Fact]
+		public void TeamsMatchListLateInTheSeasonEndsWithAFullPage()
+		{
+			Leagues.Clean();
+			string[] matches = new string[30];
+			for (int i = 0; i < matches.Length; i++)
+				matches[i] = (i + 1) + ";" + new DateTime(2006, 8, 5).AddDays(7 * i).ToString("yyyy-MM-dd") + (i % 2 == 0 ? ";1;2" : ";2;1") + ";1;0";
+			Leagues.Make("Long", 2006, false, new string[] { "Home", "Away" }, matches);
+			Ui.Run(delegate
+			{
+				MainForm form = Start();
+				TeamPage page = ShowTab<TeamPage>(form, 2, "mTabPageTeams");
+				Ui.Paint(page);
+				Ui.Click(page, "mButtonView");
+				int perPage = Ui.Field<int>(page, "mMatchesPerPage");
+				Assert.Equal(30 - perPage, Ui.Field<VScrollBar>(page, "mVScrollBar").Value);
+				form.Close();
+			});
+		}
+
+		[Fact]
 		public void LeagueTabShowsTheLeagueFigures()
 		{
 			MakeLeagues();
@@ -476,8 +496,16 @@ namespace GalroVik.TeamStats.Tests
 				MainForm form = Start();
 				Combo(form, "mComboBoxSeason").SelectedItem = "2003-04";
 				AppState.Instance.DownloadLeagueList.Add(3);
+				// A result typed on the Matches tab is kept too.
+				MatchPage page = ShowTab<MatchPage>(form, 1, "mTabPageMatches");
+				Ui.Paint(page);
+				Ui.Call(page, "CheckBoxEdit_Click", page, EventArgs.Empty);
+				Type(Ui.Field<TextBox[]>(page, "mTextBoxHomeGoals")[0], "5");
+				Type(Ui.Field<TextBox[]>(page, "mTextBoxAwayGoals")[0], "5");
 				Ui.Click(form, "mMenuItemExit");
 			});
+			Match match = (Match)Leagues.Open("Premier", 2003, true).GetMatches(false)[0];
+			Assert.Equal("5-5", match.HomeGoals + "-" + match.AwayGoals);
 			AppState.Instance.Load();
 			Assert.Equal("Premier", AppState.Instance.CurrentLeagueName);
 			Assert.Equal("2003-04", AppState.Instance.CurrentSeason);

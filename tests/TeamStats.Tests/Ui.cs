@@ -18,14 +18,25 @@ namespace GalroVik.TeamStats.Tests
 		{
 			Exception failure = null;
 			sMissed = null;
+			// An exception on one of the program's other threads fails the test as well.
+			UnhandledExceptionEventHandler unhandled = delegate(object sender, UnhandledExceptionEventArgs e) { failure = (Exception)e.ExceptionObject; };
+			AppDomain.CurrentDomain.UnhandledException += unhandled;
 			Thread thread = new Thread(delegate()
 			{
 				try { body(); }
 				catch (Exception ex) { failure = ex; }
 			});
 			thread.SetApartmentState(ApartmentState.STA);
+			thread.IsBackground = true;
 			thread.Start();
-			thread.Join();
+			// A dialog that never closes fails the test rather than holding up the run.
+			DateTime end = DateTime.Now.AddMinutes(1);
+			while (failure == null && !thread.Join(100) && DateTime.Now < end)
+			{
+			}
+			AppDomain.CurrentDomain.UnhandledException -= unhandled;
+			if (failure == null && thread.IsAlive)
+				throw new Exception("The forms were still open after a minute");
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 			if (sMissed != null)
