@@ -134,14 +134,8 @@ namespace GalroVik.TeamStats.UI
 			catch (Exception)
 			{
 				// A list that cannot be had or read shows as no connection; a form closed
-				// meanwhile has no window left to invoke on, and shows nothing.
-				try
-				{
-					mTextBoxInfo.Invoke(new EventHandler(this.SetTextNoConnection));
-				}
-				catch (InvalidOperationException)
-				{
-				}
+				// meanwhile shows nothing.
+				Utils.InvokeIfOpen(mTextBoxInfo, new EventHandler(this.SetTextNoConnection));
 			}
 		}
 

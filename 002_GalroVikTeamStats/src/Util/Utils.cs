@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Net;
+using System.Windows.Forms;
 using System.Xml;
 using System.Runtime.InteropServices;
 
@@ -80,6 +81,19 @@ namespace GalroVik.TeamStats.Util
 			}
 
 			return ic;
+		}
+
+		/// <summary>
+		/// Runs the handler on the control's UI thread. A control whose form was closed meanwhile
+		/// has no window left to invoke on, and the handler is dropped.
+		/// </summary>
+		public static void InvokeIfOpen(Control control, EventHandler handler)
+		{
+			try {
+				control.Invoke(handler);
+			}
+			catch (InvalidOperationException) {
+			}
 		}
 
 		public static XmlDocument DownloadXmlDocument(string url)
