@@ -125,7 +125,7 @@ namespace GalroVik.TeamStats.UI {
 				if (listManager.IsLocalArchiveListAvailable() || connectionTester.IsConnectionAvailable()) {		
 					ArrayList leagueList = (ArrayList)listManager.GetArchiveList();
 
-					mArchiveNodes = (TreeNode[])leagueList.ToArray(new TreeNode().GetType());
+					mArchiveNodes = (TreeNode[])leagueList.ToArray(typeof(TreeNode));
 
 					this.Invoke(new EventHandler(ShowTree));
 				} else {

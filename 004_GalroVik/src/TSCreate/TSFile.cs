@@ -33,8 +33,7 @@ namespace GalroVik.TSCreate
 			{
 				if (mWarningMessage != "")
 				{
-					string message = mWarningMessage.TrimEnd('|');
-					return message.Split(new char[]{'|'});
+					return mWarningMessage.TrimEnd('|').Split(new char[]{'|'});
 				}
 				else
 				{

@@ -182,7 +182,7 @@ namespace GalroVik.TeamStats.Core
 					tableLines.Add(i+1);
 			}
 
-			return (int[])tableLines.ToArray(new int().GetType());
+			return (int[])tableLines.ToArray(typeof(int));
 		}
 
 		/// <summary>
@@ -366,12 +366,12 @@ namespace GalroVik.TeamStats.Core
 		/// count 2, played count 2, three point values 1 each, sort method 1, table lines 8. That
 		/// totals 89.
 		/// </summary>
-		private const int cHeaderSize = 83 + 6;
+		private const int cHeaderSize = 89;
 		/// <summary>
 		/// Team record: name 40 bytes (10 characters times 4 UTF-8 bytes), bonus points 1, hidden
 		/// points 1. That totals 42.
 		/// </summary>
-		private const int cTeamSize = 34 + 8;
+		private const int cTeamSize = 42;
 		/// <summary>
 		/// Match record: round 1, year 2, month 1, day 1, home id 1, away id 1, home goals 1, away
 		/// goals 1. That totals 9.
@@ -410,7 +410,7 @@ namespace GalroVik.TeamStats.Core
 
 				// The name is stored as 64 zero-padded bytes, so the trailing zero characters are
 				// trimmed.
-				league.Name = (new UTF8Encoding()).GetString(reader.ReadBytes(64), 0, 64).TrimEnd('\0');
+				league.Name = (new UTF8Encoding()).GetString(reader.ReadBytes(4*cLeagueNameChars), 0, 4*cLeagueNameChars).TrimEnd('\0');
 
 				// A negative year marks a split season. For example, -2019 loads as year 2019 with
 				// IsSplit set.
@@ -428,7 +428,7 @@ namespace GalroVik.TeamStats.Core
 				// The stored byte is cast without a range check, so a value outside the enum loads
 				// as is.
 				league.TableSort = (TableSortMethod)reader.ReadByte();
-				league.TableLines = (long)reader.ReadInt64();
+				league.TableLines = reader.ReadInt64();
 			} finally {
 				if (reader != null)
 					reader.Close();
@@ -497,7 +497,7 @@ namespace GalroVik.TeamStats.Core
 				//version
 				byte[] magic = {(byte)'m', (byte)'b', (byte)'T', (byte)'S'};
 				writer.Write(magic);
-				writer.Write(Convert.ToByte(1));
+				writer.Write(Convert.ToByte(cFileVersion));
 
 				//header
 				writer.Write(Utils.GetUtf8Bytes(league.Name, cLeagueNameChars));
@@ -512,7 +512,7 @@ namespace GalroVik.TeamStats.Core
 				writer.Write(Convert.ToByte(league.DrawPoints));
 				writer.Write(Convert.ToByte(league.LossPoints));
 				writer.Write(Convert.ToByte((int)league.TableSort));
-				writer.Write(Convert.ToInt64(league.TableLines));
+				writer.Write(league.TableLines);
 			} finally {
 				if (writer != null)
 					writer.Close();
