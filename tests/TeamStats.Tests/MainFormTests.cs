@@ -11,7 +11,7 @@ using DateTimePicker = GalroVik.TeamStats.Controls.DateTimePicker;
 namespace GalroVik.TeamStats.Tests
 {
 	/// <summary>
-	/// The league jobs of the main form, its tabs and its dialogs, on league files in the program
+	/// What the main form, its tabs and its dialogs do with the league files in the program
 	/// folder.
 	/// </summary>
 	public class MainFormTests

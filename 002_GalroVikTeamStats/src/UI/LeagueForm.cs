@@ -479,10 +479,10 @@ namespace GalroVik.TeamStats.UI
 			// 8 = 9. Index 0 is "-" and adds no bit. The same position chosen twice collapses into
 			// one bit. With at most 32 teams the highest bit is 31, which fits in the long.
 			league.TableLines =
-				(this.mComboBoxLine1.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (double) (this.mComboBoxLine1.SelectedIndex - 1))) |
-				(this.mComboBoxLine2.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (double) (this.mComboBoxLine2.SelectedIndex - 1))) |
-				(this.mComboBoxLine3.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (double) (this.mComboBoxLine3.SelectedIndex - 1))) |
-				(this.mComboBoxLine4.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (double) (this.mComboBoxLine4.SelectedIndex - 1)));
+				(this.mComboBoxLine1.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (this.mComboBoxLine1.SelectedIndex - 1))) |
+				(this.mComboBoxLine2.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (this.mComboBoxLine2.SelectedIndex - 1))) |
+				(this.mComboBoxLine3.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (this.mComboBoxLine3.SelectedIndex - 1))) |
+				(this.mComboBoxLine4.SelectedIndex == 0 ? 0L : (long) Math.Pow (2.0, (this.mComboBoxLine4.SelectedIndex - 1)));
 			league.Save ();
 			// Teams are added after Save, and only for a new league. The count was already
 			// validated to be 2..32, so Convert.ToInt32 gets a valid number here.

@@ -220,9 +220,8 @@ namespace GalroVik.TeamStats.UI
 		{
 			if (!mIsGuiBuilt)
 			{
-				// Integer division already floors. A height of 200 gives (200-18)/17 = 10 rows,
-				// and 8 rows in edit mode.
-				mMatchesPerPage = (int)Math.Floor((double)((this.Height - cTopOffset) / cRowHeight));
+				// A height of 200 gives (200-18)/17 = 10 rows, and 8 rows in edit mode.
+				mMatchesPerPage = (this.Height - cTopOffset) / cRowHeight;
 				mMatchesPerPageEdit = mMatchesPerPage - 2;
 				
 				mSip = new InputPanel();
@@ -236,8 +235,8 @@ namespace GalroVik.TeamStats.UI
 				Font font = new Font("Bookdings",12,FontStyle.Regular);
 				// If Bookdings is missing, the font name differs, and plain arrow characters are
 				// used instead.
-				bool isFontUnicode = (font.Name == "Bookdings");
-				if (!isFontUnicode)
+				bool bookdingsFound = (font.Name == "Bookdings");
+				if (!bookdingsFound)
 				{
 					font = new Font("Tahoma",10,FontStyle.Regular);
 				}
@@ -246,14 +245,14 @@ namespace GalroVik.TeamStats.UI
 				mButtonRoundPrev.Parent = this;
 				mButtonRoundPrev.Bounds = new Rectangle(66,2,15,15);
 				mButtonRoundPrev.Font = font;
-				mButtonRoundPrev.Text = isFontUnicode ? "3" : "<";
+				mButtonRoundPrev.Text = bookdingsFound ? "3" : "<";
 				mButtonRoundPrev.Click += new EventHandler(ButtonRoundPrev_Click);
 
 				mButtonRoundNext = new Button();
 				mButtonRoundNext.Parent = this;
 				mButtonRoundNext.Bounds = new Rectangle(150,2,15,15);
 				mButtonRoundNext.Font = font;
-				mButtonRoundNext.Text = isFontUnicode ? "4" : ">";
+				mButtonRoundNext.Text = bookdingsFound ? "4" : ">";
 				mButtonRoundNext.Click += new EventHandler(ButtonRoundNext_Click);
 
 				mCheckBoxEdit = new CheckBox();
@@ -287,7 +286,7 @@ namespace GalroVik.TeamStats.UI
 				mTextBoxHomeGoals = new TextBox[mMatchesPerPageEdit];
 				mTextBoxAwayGoals = new TextBox[mMatchesPerPageEdit];
 
-				KeyPressEventHandler kpeh = new KeyPressEventHandler(TextBoxGoals_KeyPress);
+				KeyPressEventHandler keyPress = new KeyPressEventHandler(TextBoxGoals_KeyPress);
 				EventHandler dropDown = new EventHandler(DateTimePickerMatchDate_DropDown);
 				EventHandler closeUp = new EventHandler(DateTimePickerMatchDate_CloseUp);
 
@@ -308,13 +307,13 @@ namespace GalroVik.TeamStats.UI
 					mTextBoxHomeGoals[i].Bounds = new Rectangle(192,row,20,16);
 					// Two digits limit a score to 99.
 					mTextBoxHomeGoals[i].MaxLength = 2;
-					mTextBoxHomeGoals[i].KeyPress += kpeh;
+					mTextBoxHomeGoals[i].KeyPress += keyPress;
 
 					mTextBoxAwayGoals[i] = new TextBox();
 					mTextBoxAwayGoals[i].Parent = this;
 					mTextBoxAwayGoals[i].Bounds = new Rectangle(212,row,20,16);
 					mTextBoxAwayGoals[i].MaxLength = 2;
-					mTextBoxAwayGoals[i].KeyPress += kpeh;
+					mTextBoxAwayGoals[i].KeyPress += keyPress;
 				}
 				mIsEditGuiBuilt = true;
 			}

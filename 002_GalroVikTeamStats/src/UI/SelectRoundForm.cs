@@ -65,7 +65,7 @@ namespace GalroVik.TeamStats.UI
 
 			for (int i = 0; i < mRoundCount; i++)
 			{
-				e.Graphics.DrawString((i + 1).ToString(), cMainFont, cDataBrush, (float) x, (float) y);
+				e.Graphics.DrawString((i + 1).ToString(), cMainFont, cDataBrush, x, y);
 
 				if (((i + 1) % cRoundsPerRow) == 0) 
 				{
@@ -85,14 +85,14 @@ namespace GalroVik.TeamStats.UI
  
 			// The hit box is shifted 3 pixels up-left so a tap just before a number still counts;
 			// the column limit assumes exactly 10 columns 22 pixels wide.
-			if (e.X + 3 > cXstart && e.X + 3 < cXstart + 22 * 10
+			if (e.X + 3 > cXstart && e.X + 3 < cXstart + cXdelta * cRoundsPerRow
 					&& e.Y + 3 > cYstart )
 			{
 				int x = (e.X + 3 - cXstart) / cXdelta;
 				int y = (e.Y + 3 - cYstart) / cYdelta;
 				// Rows hold 10 rounds, so a tap at column 2, row 1 gives 1 * 10 + 3 = round 13.
 				// Taps past the last round are ignored and the dialog stays open.
-				int round = y * 10 + (x + 1);
+				int round = y * cRoundsPerRow + (x + 1);
 				if (round <= mRoundCount)
 				{
 					mSelectedRound = round;

@@ -131,9 +131,8 @@ namespace GalroVik.TeamStats.UI
 		{
 			if (! mIsGuiBuilt)
 			{
-				// Integer division already floors here, so with a height of 200 the page holds
-				// (200 - 22) / 13 = 13 teams.
-				mTeamsPerPage = (int) System.Math.Floor((double) ((Height - cTopOffset) / cRowHeight));
+				// With a height of 200 the page holds (200 - 22) / 13 = 13 teams.
+				mTeamsPerPage = (Height - cTopOffset) / cRowHeight;
 
 				mComboBoxMatches = new System.Windows.Forms.ComboBox();
 				mComboBoxMatches.Parent = this;

@@ -110,17 +110,17 @@ namespace GalroVik.TeamStats.UI
 			if (!mIsGuiBuilt) {
 				// Page height is fixed at the first build; a later resize does not change it.
 				mPageHeight = Math.Max(Height, cTableViewHeight);
-				// Integer division already floors, e.g. (268 - 22) / 14 = 17 rows.
-				mMatchesPerPage = (int) Math.Floor((double) ((Height - cTopOffset) / cRowHeight));
+				// E.g. (268 - 22) / 14 = 17 rows.
+				mMatchesPerPage = (Height - cTopOffset) / cRowHeight;
 
 				mComboBoxTeams = new ComboBox();
 				mComboBoxTeams.Parent = this;
-				mComboBoxTeams.Bounds = new Rectangle(2, 1, 90, cScrollFactor);
+				mComboBoxTeams.Bounds = new Rectangle(2, 1, 90, 20);
 				mComboBoxTeams.SelectedIndexChanged += new System.EventHandler(this.ComboBoxTeams_SelectedIndexChanged);
 
 				mComboBoxMatches = new ComboBox();
 				mComboBoxMatches.Parent = this;
-				mComboBoxMatches.Bounds = new Rectangle(96, 1, 66, cScrollFactor);
+				mComboBoxMatches.Bounds = new Rectangle(96, 1, 66, 20);
 				mComboBoxMatches.Items.Add(Language.GetString("teampage", "matchesall"));
 				mComboBoxMatches.Items.Add(Language.GetString("teampage", "matcheshome"));
 				mComboBoxMatches.Items.Add(Language.GetString("teampage", "matchesaway"));
@@ -128,7 +128,7 @@ namespace GalroVik.TeamStats.UI
 
 				mButtonView = new Button();
 				mButtonView.Parent = this;
-				mButtonView.Bounds = new Rectangle(166, 1, 72, cScrollFactor);
+				mButtonView.Bounds = new Rectangle(166, 1, 72, 20);
 				mButtonView.Font = MainForm.cButtonFont;
 				mButtonView.Text = Language.GetString("teampage", "viewstats");
 				mButtonView.Click += new System.EventHandler(this.ButtonView_Click);
@@ -136,7 +136,7 @@ namespace GalroVik.TeamStats.UI
 				mVScrollBar = new VScrollBar();
 				mVScrollBar.Visible = false;
 				mVScrollBar.Parent = this;
-				mVScrollBar.Bounds = new Rectangle(226, 23, cRowHeight, Height - 23);
+				mVScrollBar.Bounds = new Rectangle(226, 23, 14, Height - 23);
 				mVScrollBar.Minimum = 0;
 				mVScrollbar_ValueChanged = new System.EventHandler(this.VScrollBar_ValueChanged);
 				mVScrollBar.ValueChanged += mVScrollbar_ValueChanged;
@@ -300,54 +300,54 @@ namespace GalroVik.TeamStats.UI
 			int x2 = Language.GetNumber("teampage", "x2stats");
 			int x3 = Language.GetNumber("teampage", "x3stats");
 			int x4 = Language.GetNumber("teampage", "x4stats");
-			// Running Y position; small steps add extra space between groups, big steps separate
-			// rows within a group.
-			int lineHeight = 25;
-			int big = 16;
-			int small = 19;
+			// Running Y position; the larger step leaves a gap between groups of rows, rowYInc is
+			// used within a group.
+			int rowY = 25;
+			int rowYInc = 16;
+			int blankRowYInc = 19;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "tableposition"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Position.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			lineHeight += small;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "tableposition"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Position.ToString(), cMainFont, cDataBrush, x2, rowY);
+			rowY += blankRowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "matchesplayed"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Played.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			lineHeight += big;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "matchesplayed"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Played.ToString(), cMainFont, cDataBrush, x2, rowY);
+			rowY += rowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "wins"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Won.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			DrawStringRight(mOffscreenGraphics, "(" + tableRow.WonPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, lineHeight);
-			lineHeight += big;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "wins"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Won.ToString(), cMainFont, cDataBrush, x2, rowY);
+			DrawStringRight(mOffscreenGraphics, "(" + tableRow.WonPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, rowY);
+			rowY += rowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "draws"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Drawn.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			DrawStringRight(mOffscreenGraphics, "(" + tableRow.DrawnPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, lineHeight);
-			lineHeight += big;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "draws"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Drawn.ToString(), cMainFont, cDataBrush, x2, rowY);
+			DrawStringRight(mOffscreenGraphics, "(" + tableRow.DrawnPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, rowY);
+			rowY += rowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "losses"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Lost.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			DrawStringRight(mOffscreenGraphics, "(" + tableRow.LostPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, lineHeight);
-			lineHeight += small;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "losses"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Lost.ToString(), cMainFont, cDataBrush, x2, rowY);
+			DrawStringRight(mOffscreenGraphics, "(" + tableRow.LostPercent.ToString("##0.0%") + ")", cMainFont, cDataBrush, x3, rowY);
+			rowY += blankRowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "goalsfor"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.For.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			DrawStringRight(mOffscreenGraphics, "(" + tableRow.ForAvg.ToString("#0.00") + ")", cMainFont, cDataBrush, x3, lineHeight);
-			lineHeight += big;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "goalsfor"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.For.ToString(), cMainFont, cDataBrush, x2, rowY);
+			DrawStringRight(mOffscreenGraphics, "(" + tableRow.ForAvg.ToString("#0.00") + ")", cMainFont, cDataBrush, x3, rowY);
+			rowY += rowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "goalsagainst"), cMainFont, cLabelBrush, x1, lineHeight);
-			DrawStringRight(mOffscreenGraphics, tableRow.Against.ToString(), cMainFont, cDataBrush, x2, lineHeight);
-			DrawStringRight(mOffscreenGraphics, "(" + tableRow.AgainstAvg.ToString("#0.00") + ")", cMainFont, cDataBrush, x3, lineHeight);
-			lineHeight += small;
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "goalsagainst"), cMainFont, cLabelBrush, x1, rowY);
+			DrawStringRight(mOffscreenGraphics, tableRow.Against.ToString(), cMainFont, cDataBrush, x2, rowY);
+			DrawStringRight(mOffscreenGraphics, "(" + tableRow.AgainstAvg.ToString("#0.00") + ")", cMainFont, cDataBrush, x3, rowY);
+			rowY += blankRowYInc;
 
-			mOffscreenGraphics.DrawString(Language.GetString("teampage", "frequentresult"), cMainFont, cLabelBrush, x1, lineHeight);
+			mOffscreenGraphics.DrawString(Language.GetString("teampage", "frequentresult"), cMainFont, cLabelBrush, x1, rowY);
 			ArrayList list = GetFrequentResult(selectedTeam);
 			// At most three scores are shown; fewer if the team has played fewer distinct results.
 			for (int i=0; i<3; i++) {
 				if (i < list.Count) {
 					Result result = list[i] as Result;
 					string s = String.Format("{0}-{1}  {2} {3}", result.HomeGoals, result.AwayGoals, result.Count, Language.GetString("teampage", "times"));
-					mOffscreenGraphics.DrawString(s, cMainFont, cDataBrush, x4, lineHeight);
-					lineHeight += big;
+					mOffscreenGraphics.DrawString(s, cMainFont, cDataBrush, x4, rowY);
+					rowY += rowYInc;
 				}
 			}
 		}
@@ -371,16 +371,16 @@ namespace GalroVik.TeamStats.UI
 				int goalsFor = match.GetGoalsFor(selectedTeam);
 				int goalsAgainst = match.GetGoalsAgainst(selectedTeam);
 				// Letter marks whether the selected team played at home or away.
-				string s3 = (match.HomeTeamId == selectedTeam.Index ? "(" + Language.GetString("teampage", "homeletter") + ")" : "(" + Language.GetString("teampage", "awayletter") + ")");
-				string s5;
+				string homeAwayText = (match.HomeTeamId == selectedTeam.Index ? "(" + Language.GetString("teampage", "homeletter") + ")" : "(" + Language.GetString("teampage", "awayletter") + ")");
+				string resultLetter;
 				if (goalsFor > goalsAgainst) {
-					s5 = Language.GetString("teampage", "winletter");
+					resultLetter = Language.GetString("teampage", "winletter");
 				}
 				else if (goalsFor < goalsAgainst) {
-					s5 = Language.GetString("teampage", "lossletter");
+					resultLetter = Language.GetString("teampage", "lossletter");
 				}
 				else {
-					s5 = Language.GetString("teampage", "drawletter");
+					resultLetter = Language.GetString("teampage", "drawletter");
 				}
 
 				// Day is right-aligned against x1 and month left-aligned after it so the slash
@@ -388,11 +388,11 @@ namespace GalroVik.TeamStats.UI
 				DrawStringRight(mOffscreenGraphics, match.Date.Day + "/", cMainFont, cDataBrush, x1, row);
 				mOffscreenGraphics.DrawString(match.Date.Month.ToString(), cMainFont, cDataBrush, x1 + 1, row);
 				mOffscreenGraphics.DrawString(match.GetOpponent(selectedTeam).Name, cMainFont, cDataBrush, x2, row);
-				mOffscreenGraphics.DrawString(s3, cMainFont, cDataBrush, x3, row);
+				mOffscreenGraphics.DrawString(homeAwayText, cMainFont, cDataBrush, x3, row);
 				// Score and result letter are left blank for fixtures not yet played.
 				if (match.IsPlayed) {
 					mOffscreenGraphics.DrawString(goalsFor + "-" + goalsAgainst, cMainFont, cDataBrush, x4, row);
-					DrawStringCenter(mOffscreenGraphics, s5, cMainFont, cDataBrush, x5, row);
+					DrawStringCenter(mOffscreenGraphics, resultLetter, cMainFont, cDataBrush, x5, row);
 				}
 
 				row += cRowHeight;
