@@ -115,7 +115,6 @@ namespace GalroVik.TeamStats.Core
 		public int CompareTo(object x)
 		{
 			Match match = x as Match;
-			int value = 0;
 			if (match != null)
 			{
 				if (mDate < match.mDate)
@@ -125,7 +124,7 @@ namespace GalroVik.TeamStats.Core
 				else
 				{ return 0; }
 			}
-			return value;
+			return 0;
 		}
 	}
 }
