@@ -164,7 +164,7 @@ namespace GalroVik.TeamStats.UI
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
 			// While a step is running the close is refused and a cancel is requested. The form
-			// closes later, through CloseForm, when the running step reports back.
+			// closes later, when the running step reports back.
 			if (mIsAsyncRunning)
 			{
 				this.mLeagueDownloader.CancelAsyncDownload();
@@ -231,11 +231,11 @@ namespace GalroVik.TeamStats.UI
 
 		private void HandleNewLeagues()
 		{
-			// The dialog is shown only when at least one league was added. Invoke blocks until the
-			// dialog closes, so the download starts after the user has chosen.
+			// The dialog is shown only when at least one league was added. ShowDialog blocks until
+			// the dialog closes, so the download starts after the user has chosen.
 			if (mLeagueListManager.AddedLeagueList.Count > 0)
 			{
-				this.Invoke(new EventHandler(ShowNewLeaguesDialog));
+				ShowNewLeaguesDialog(null,null);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace GalroVik.TeamStats.UI
 					}
 					else
 					{
-						this.Invoke(new EventHandler(CloseForm));
+						this.Close();
 					}
 					break;
 
@@ -303,11 +303,11 @@ namespace GalroVik.TeamStats.UI
 					if (!mIsCancelPending)
 					{
 						HandleNewLeagues();
-						this.Invoke(new EventHandler(DownloadLeagues));
+						DownloadLeagues(null,null);
 					}
 					else
 					{
-						this.Invoke(new EventHandler(CloseForm));
+						this.Close();
 					}
 					break;
 
@@ -327,17 +327,12 @@ namespace GalroVik.TeamStats.UI
 				case LiveUpdateEvent.Finished:
 					mIsAsyncRunning = false;
 					mStatusLabel.Text = Language.GetString("liveupdatedownloadform","done");
-					this.Invoke(new EventHandler(CloseForm));
+					this.Close();
 					break;
 
 				default:
 					break;
 			}
-		}
-
-		private void CloseForm(object sender, EventArgs e)
-		{
-			this.Close();
 		}
 	}
 }
